@@ -35,9 +35,9 @@ public class PlayfabAuthorization : MonoBehaviour
         {
             tick += Time.deltaTime;
 
-            if (tick >= 0.036f)
+            if (tick >= 1f)
             {
-                tick -= 0.036f;
+                tick -= 1f;
                 UpdateSecond();
             }
         }
@@ -204,8 +204,6 @@ public class PlayfabAuthorization : MonoBehaviour
 
     public void ClockOut()
     {
-        timeTrackingManager.isClockIn = false;
-
         PlayFabClientAPI.GetUserData(
             new GetUserDataRequest(), OnDataClockOut, OnError
         );
@@ -220,6 +218,8 @@ public class PlayfabAuthorization : MonoBehaviour
             (result.Data.ContainsKey("Minutes Work")) &&
             (result.Data.ContainsKey("Total Minutes Work")))
         {
+
+            timeTrackingManager.isClockIn = false;
 
             // Calculate minutes for work
             DateTime timeIn = DateTime.Parse(result.Data["Time In"].Value);
@@ -331,6 +331,7 @@ public class PlayfabAuthorization : MonoBehaviour
 
     public void OnError(PlayFabError error)
     {
+        shiftMinutesWorkText.text = error.GenerateErrorReport();
     }
 
 }

@@ -63,6 +63,12 @@ namespace PlayFab
             }
         }
 
+        // Drops the session, as when it ends on the server: the calls after it fail until the next login.
+        public static void ForgetAllCredentials()
+        {
+            player = null;
+        }
+
         public static void GetUserData(GetUserDataRequest request, Action<GetUserDataResult> resultCallback, Action<PlayFabError> errorCallback)
         {
             if (player == null)

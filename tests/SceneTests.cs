@@ -129,21 +129,28 @@ public class SceneTests
         Assert.Equal("Total Work Time: 60 minutes", scene.texts["totalMinutesWorkText"].text);
         Assert.Equal("60", Stored()["Total Minutes Work"].Value);
         Assert.Equal("Clock In", scene.timeTrackingManager.clockButtonText.text);
+
+        scene.buttons["OnClockClicked"]();
+        PlayFabClientAPI.ForgetAllCredentials();
+        scene.buttons["OnClockClicked"]();
+
+        Assert.True(scene.timeTrackingManager.isClockIn);
+        Assert.Contains("nobody is logged in", scene.texts["shiftMinutesWorkText"].text);
     }
 
     [Fact]
-    public void ShiftRefreshesEverySixtyTicksAndResumesOnLogin()
+    public void ShiftRefreshesEveryMinuteAndResumesOnLogin()
     {
         var scene = LoggedIn("shay");
         scene.buttons["OnClockClicked"]();
         Store("Time In", DateTime.Now.AddMinutes(-5).ToString());
 
-        for (int frame = 0; frame < 59; frame++)
+        for (int frame = 0; frame < 119; frame++)
         {
-            scene.Frame(0.036f);
+            scene.Frame(0.5f);
         }
         Assert.Equal("You are clocked in!", scene.texts["shiftMinutesWorkText"].text);
-        scene.Frame(0.036f);
+        scene.Frame(0.5f);
 
         Assert.Equal("You worked 5 minutes this shift.", scene.texts["shiftMinutesWorkText"].text);
         Assert.NotEqual("", Stored()["Time Out"].Value);
